@@ -18,7 +18,7 @@ namespace myais
 
             FileStream fs_nand = new FileStream("u-boot-orig.bin",FileMode.Open,FileAccess.Read);       // вход. файл.
             FileInfo nand_inf = new FileInfo("u-boot-nand.bin");        // инфo выход. файла
-            FileStream fs_nand_out = nand_inf.OpenWrite();              // открываем выход. файл на запись
+            FileStream fs_nand_out = nand_inf.Create();                 // открываем выход. файл на запись
             
             Console.WriteLine("Hello World!");
             Console.WriteLine("Размер: "+fs_nand.Length);

@@ -7,7 +7,7 @@ namespace myais.Tests;
 public class ProgramTests
 {
     [Fact]
-    public void WritesHeaderPageThenImage()
+    public void WritesHeaderPageThenImage_AndRerunReplacesTheOutput()
     {
         string dir = Directory.CreateTempSubdirectory("myais").FullName;
         try
@@ -21,6 +21,15 @@ public class ProgramTests
             Assert.Contains("Размер: 4096", output);
             Assert.Contains("Страниц: 3", output);
             AssertNand(dir, image, pages: 3);
+
+            // A smaller image in the same folder must not leave the first run's tail behind.
+            byte[] smaller = new byte[100];
+            new Random(2).NextBytes(smaller);
+            File.WriteAllBytes(Path.Combine(dir, "u-boot-orig.bin"), smaller);
+
+            Run(dir);
+
+            AssertNand(dir, smaller, pages: 1);
         }
         finally
         {
